@@ -270,12 +270,14 @@ namespace KNmRdetaBD
 
         #region Interfaz
         /// <summary>
-        /// Keeps both arguments so InicializaServer can rebuild the same channel later.
+        /// Keeps both arguments so InicializaServer can rebuild the same channel later; the channel
+        /// it replaces is aborted, since after a drop it may be faulted and Close would throw.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) { ((System.ServiceModel.IClientChannel)com).Abort(); }
             com = new ServiceWrapper<IAppServiceContract>(valueA, valueB).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -600,9 +602,8 @@ namespace KNmRdetaBD
         #endregion
         #region IDisposable Support
         /// <summary>
-        /// A faulted channel must be aborted, because Close on a faulted WCF channel throws; only
-        /// the current channel is released, and channels replaced by reconnects are left as they
-        /// are.
+        /// A faulted channel must be aborted, because Close on a faulted WCF channel throws; channels
+        /// replaced by reconnects were already aborted by Set_Appserver.
         /// </summary>
         public void Dispose()
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
@@ -215,8 +216,10 @@ namespace KNmRdetaBD.Tests
                 object output, owner = null, parameters = DBNull.Value;
                 string error;
                 int count;
+                IClientChannel dropped = (IClientChannel)typeof(KNmRdeta).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rdeta);
                 server.Restart();
                 Assert.Equal(0, rdeta.EjecutarSQL(new object[] { "SELECT 1" }, out output, out error));
+                Assert.Equal(CommunicationState.Closed, dropped.State);
                 server.Restart();
                 Assert.Equal(0, rdeta.Progreso(new object[] { "P1" }, out output, out error));
                 server.Restart();
