@@ -30,7 +30,7 @@ namespace KNmRdetaBD
             object result;
             try
             {
-                result = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null service result goes back as DBNull so the COM caller receives an empty
                 // variant rather than a null reference.
                 if (result == null) { return System.DBNull.Value; } else { return result; }
@@ -45,13 +45,13 @@ namespace KNmRdetaBD
                 // leaves this method unwrapped, since an exception thrown inside a catch block is
                 // not caught by the sibling catch clauses.
                 InicializaServer();
-                object resultCE = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object resultCE = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (resultCE == null) { return System.DBNull.Value; } else { return resultCE; }
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object resultTO = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object resultTO = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (resultTO == null) { return System.DBNull.Value; } else { return resultTO; }
             }
             catch (Exception e)
@@ -75,7 +75,7 @@ namespace KNmRdetaBD
 
             try
             {
-                object result = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
                 // The caller's Params is reset to an empty string on success; the values the
                 // service wrote back into arr are not copied to the caller.
                 Params = "";
@@ -88,14 +88,14 @@ namespace KNmRdetaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object result = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
                 Params = "";
                 return result;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object result = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
                 Params = "";
                 return result;
             }
@@ -115,7 +115,7 @@ namespace KNmRdetaBD
             else { arrData = new object[1]; arrData[0] = ""; }
             try
             {
-                return (object)com.AS_DataRequest(ProviderName, arrData);
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -124,7 +124,7 @@ namespace KNmRdetaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return (object)com.AS_DataRequest(ProviderName, arrData);
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (System.TimeoutException e)
             {
@@ -150,7 +150,7 @@ namespace KNmRdetaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return (object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (System.TimeoutException e)
             {
@@ -174,7 +174,7 @@ namespace KNmRdetaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -198,7 +198,7 @@ namespace KNmRdetaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -293,7 +293,7 @@ namespace KNmRdetaBD
                 g_data_in = p_data_in;
                 arrin = (object[])p_data_in;
                 object[] arrOut;
-                int v = (int)com.ProgramLogin(arrin, out arrOut, out p_txtError);
+                int v = com.ProgramLogin(arrin, out arrOut, out p_txtError);
                 p_data_out = arrOut;
                 return v;
             }
@@ -339,7 +339,7 @@ namespace KNmRdetaBD
             try
             {
                 object[] arrOut;
-                int resultado = (int)com.Generic(arr, out arrOut);
+                int resultado = com.Generic(arr, out arrOut);
 
                 pDataOUT = arrOut;
                 return resultado;
@@ -368,7 +368,7 @@ namespace KNmRdetaBD
         {
             try
             {
-                return (DateTime)com.BuscarFechaServidor(); ;
+                return com.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -443,9 +443,7 @@ namespace KNmRdetaBD
             try
             {
                 object[] arrDataIn = (object[])pDataIN;
-                int i = (int)com.GenerarRMT(arrDataIn);
-
-                return i;
+                return com.GenerarRMT(arrDataIn);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -495,7 +493,7 @@ namespace KNmRdetaBD
             {
                 object[] arrDataIn = (object[])pDataIN;
                 object[] arrDataOut;
-                int i = (int)com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+                int i = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return i;
             }
@@ -511,7 +509,7 @@ namespace KNmRdetaBD
                 InicializaServer();
                 object[] arrDataIn = (object[])pDataIN;
                 object[] arrDataOut;
-                int i = (int)com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+                int i = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return i;
             }
@@ -520,7 +518,7 @@ namespace KNmRdetaBD
                 InicializaServer();
                 object[] arrDataIn = (object[])pDataIN;
                 object[] arrDataOut;
-                int i = (int)com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+                int i = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return i;
             }
@@ -535,7 +533,7 @@ namespace KNmRdetaBD
             {
                 object[] arrDataIn = (object[])pDataIn;
                 object[] arrDataOut;
-                int i = (int)com.Procesar(arrDataIn, out arrDataOut, out pStError);
+                int i = com.Procesar(arrDataIn, out arrDataOut, out pStError);
                 pDataOut = arrDataOut;
                 return i;
             }
@@ -568,7 +566,7 @@ namespace KNmRdetaBD
             {
                 object[] arrDataIn = (object[])pDataIn;
                 object[] arrDataOut;
-                int i = (int)com.Progreso(arrDataIn, out arrDataOut, out pStError);
+                int i = com.Progreso(arrDataIn, out arrDataOut, out pStError);
                 pDataOut = arrDataOut;
                 return i;
             }
@@ -581,7 +579,7 @@ namespace KNmRdetaBD
                 InicializaServer();
                 object[] arrDataIn = (object[])pDataIn;
                 object[] arrDataOut;
-                int i = (int)com.Progreso(arrDataIn, out arrDataOut, out pStError);
+                int i = com.Progreso(arrDataIn, out arrDataOut, out pStError);
                 pDataOut = arrDataOut;
                 return i;
             }
@@ -590,7 +588,7 @@ namespace KNmRdetaBD
                 InicializaServer();
                 object[] arrDataIn = (object[])pDataIn;
                 object[] arrDataOut;
-                int i = (int)com.Progreso(arrDataIn, out arrDataOut, out pStError);
+                int i = com.Progreso(arrDataIn, out arrDataOut, out pStError);
                 pDataOut = arrDataOut;
                 return i;
             }
