@@ -15,7 +15,7 @@ namespace KNmRdetaBD
         /// <summary>
         /// Call this first: it creates the channel that every other member uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string serverAddress, string serviceName);
         /// <summary>
         /// The input must be an object array; it is kept and sent again on each automatic
         /// reconnect.

@@ -240,7 +240,7 @@ namespace KNmRdetaBD
 
 
         object g_data_in, g_data_out;
-        string g_Txterror, g_valueA, g_valueB;
+        string g_Txterror, g_serverAddress, g_serviceName;
 
         public KNmRdeta()
         {
@@ -252,7 +252,7 @@ namespace KNmRdetaBD
             // Reconnecting rebuilds the channel from the last Set_Appserver arguments and replays
             // the last ProgramLogin input, because the service requires a session and a new
             // channel starts without the server-side login state.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_serverAddress, g_serviceName);
             // A login result of 1 is treated as failure and raised with the server's error text;
             // any other value, including 0 from a failed connection in ProgramLogin, lets the
             // retry go ahead.
@@ -273,12 +273,12 @@ namespace KNmRdetaBD
         /// Keeps both arguments so InicializaServer can rebuild the same channel later; the channel
         /// it replaces is aborted, since after a drop it may be faulted and Close would throw.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string serverAddress, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_serverAddress = serverAddress;
+            g_serviceName = serviceName;
             if (com != null) { ((System.ServiceModel.IClientChannel)com).Abort(); }
-            com = new ServiceWrapper<IAppServiceContract>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IAppServiceContract>(serverAddress, serviceName).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {
