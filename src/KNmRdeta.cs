@@ -7,8 +7,8 @@ namespace KNmRdetaBD
 {
     /// <summary>
     /// COM-visible bridge from the desktop client to the session-based application service; each
-    /// member forwards one call over the channel held in com and turns service errors into
-    /// COMException for the caller.
+    /// member forwards one call over channel and turns service errors into COMException for the
+    /// caller.
     /// </summary>
     [ComVisible(true)]
     [Guid("0202E274-8848-44C9-A91B-899319CAD29B")]
@@ -20,7 +20,7 @@ namespace KNmRdetaBD
         /// Null until Set_Appserver runs, so every call before it fails with a
         /// NullReferenceException, which the catch-all turns into a COMException.
         /// </summary>
-        IAppServiceContract com;
+        IAppServiceContract channel;
 
 
 
@@ -30,7 +30,7 @@ namespace KNmRdetaBD
             object result;
             try
             {
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                result = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null service result goes back as DBNull so the COM caller receives an empty
                 // variant rather than a null reference.
                 if (result == null) { return System.DBNull.Value; } else { return result; }
@@ -45,13 +45,13 @@ namespace KNmRdetaBD
                 // leaves this method unwrapped, since an exception thrown inside a catch block is
                 // not caught by the sibling catch clauses.
                 InicializaServer();
-                object resultCE = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object resultCE = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (resultCE == null) { return System.DBNull.Value; } else { return resultCE; }
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object resultTO = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object resultTO = channel.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (resultTO == null) { return System.DBNull.Value; } else { return resultTO; }
             }
             catch (Exception e)
@@ -75,7 +75,7 @@ namespace KNmRdetaBD
 
             try
             {
-                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
+                object result = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
                 // The caller's Params is reset to an empty string on success; the values the
                 // service wrote back into arr are not copied to the caller.
                 Params = "";
@@ -88,14 +88,14 @@ namespace KNmRdetaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
+                object result = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
                 Params = "";
                 return result;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
+                object result = channel.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arr, ref OwnerData);
                 Params = "";
                 return result;
             }
@@ -115,7 +115,7 @@ namespace KNmRdetaBD
             else { arrData = new object[1]; arrData[0] = ""; }
             try
             {
-                return com.AS_DataRequest(ProviderName, arrData);
+                return channel.AS_DataRequest(ProviderName, arrData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -124,7 +124,7 @@ namespace KNmRdetaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, arrData);
+                return channel.AS_DataRequest(ProviderName, arrData);
             }
             catch (System.TimeoutException e)
             {
@@ -141,7 +141,7 @@ namespace KNmRdetaBD
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -150,7 +150,7 @@ namespace KNmRdetaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return channel.AS_GetProviderNames();
             }
             catch (System.TimeoutException e)
             {
@@ -165,7 +165,7 @@ namespace KNmRdetaBD
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -174,7 +174,7 @@ namespace KNmRdetaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return channel.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -189,7 +189,7 @@ namespace KNmRdetaBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -198,7 +198,7 @@ namespace KNmRdetaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return channel.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.TimeoutException e)
             {
@@ -217,7 +217,7 @@ namespace KNmRdetaBD
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                channel.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -277,8 +277,8 @@ namespace KNmRdetaBD
         {
             g_serverAddress = serverAddress;
             g_serviceName = serviceName;
-            if (com != null) { ((System.ServiceModel.IClientChannel)com).Abort(); }
-            com = new ServiceWrapper<IAppServiceContract>(serverAddress, serviceName).Channel;
+            if (channel != null) { ((System.ServiceModel.IClientChannel)channel).Abort(); }
+            channel = new ServiceWrapper<IAppServiceContract>(serverAddress, serviceName).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {
@@ -293,7 +293,7 @@ namespace KNmRdetaBD
                 g_data_in = p_data_in;
                 arrin = (object[])p_data_in;
                 object[] arrOut;
-                int v = com.ProgramLogin(arrin, out arrOut, out p_txtError);
+                int v = channel.ProgramLogin(arrin, out arrOut, out p_txtError);
                 p_data_out = arrOut;
                 return v;
             }
@@ -339,7 +339,7 @@ namespace KNmRdetaBD
             try
             {
                 object[] arrOut;
-                int resultado = com.Generic(arr, out arrOut);
+                int resultado = channel.Generic(arr, out arrOut);
 
                 pDataOUT = arrOut;
                 return resultado;
@@ -368,7 +368,7 @@ namespace KNmRdetaBD
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return channel.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -392,7 +392,7 @@ namespace KNmRdetaBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                channel.ActualizarSalidas(pStCodProg);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -418,7 +418,7 @@ namespace KNmRdetaBD
             {
                 object[] arrDataIn = (object[])pArrPrograma;
                 object[] arrDataOUT;
-                com.BuscarPathProgramaArreglo(arrDataIn, pStParams, pStTipUsua, pStCodUsua, out arrDataOUT);
+                channel.BuscarPathProgramaArreglo(arrDataIn, pStParams, pStTipUsua, pStCodUsua, out arrDataOUT);
                 pDataOUT = arrDataOUT;
             }
             catch (System.ServiceModel.FaultException e)
@@ -443,7 +443,7 @@ namespace KNmRdetaBD
             try
             {
                 object[] arrDataIn = (object[])pDataIN;
-                return com.GenerarRMT(arrDataIn);
+                return channel.GenerarRMT(arrDataIn);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -468,7 +468,7 @@ namespace KNmRdetaBD
             try
             {
                 object[] arrDataIn = (object[])pDataIN;
-                com.AsignaEmpresa(arrDataIn);
+                channel.AsignaEmpresa(arrDataIn);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -493,7 +493,7 @@ namespace KNmRdetaBD
             {
                 object[] arrDataIn = (object[])pDataIN;
                 object[] arrDataOut;
-                int i = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+                int i = channel.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return i;
             }
@@ -509,7 +509,7 @@ namespace KNmRdetaBD
                 InicializaServer();
                 object[] arrDataIn = (object[])pDataIN;
                 object[] arrDataOut;
-                int i = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+                int i = channel.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return i;
             }
@@ -518,7 +518,7 @@ namespace KNmRdetaBD
                 InicializaServer();
                 object[] arrDataIn = (object[])pDataIN;
                 object[] arrDataOut;
-                int i = com.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
+                int i = channel.EjecutarSQL(arrDataIn, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return i;
             }
@@ -533,7 +533,7 @@ namespace KNmRdetaBD
             {
                 object[] arrDataIn = (object[])pDataIn;
                 object[] arrDataOut;
-                int i = com.Procesar(arrDataIn, out arrDataOut, out pStError);
+                int i = channel.Procesar(arrDataIn, out arrDataOut, out pStError);
                 pDataOut = arrDataOut;
                 return i;
             }
@@ -566,7 +566,7 @@ namespace KNmRdetaBD
             {
                 object[] arrDataIn = (object[])pDataIn;
                 object[] arrDataOut;
-                int i = com.Progreso(arrDataIn, out arrDataOut, out pStError);
+                int i = channel.Progreso(arrDataIn, out arrDataOut, out pStError);
                 pDataOut = arrDataOut;
                 return i;
             }
@@ -579,7 +579,7 @@ namespace KNmRdetaBD
                 InicializaServer();
                 object[] arrDataIn = (object[])pDataIn;
                 object[] arrDataOut;
-                int i = com.Progreso(arrDataIn, out arrDataOut, out pStError);
+                int i = channel.Progreso(arrDataIn, out arrDataOut, out pStError);
                 pDataOut = arrDataOut;
                 return i;
             }
@@ -588,7 +588,7 @@ namespace KNmRdetaBD
                 InicializaServer();
                 object[] arrDataIn = (object[])pDataIn;
                 object[] arrDataOut;
-                int i = com.Progreso(arrDataIn, out arrDataOut, out pStError);
+                int i = channel.Progreso(arrDataIn, out arrDataOut, out pStError);
                 pDataOut = arrDataOut;
                 return i;
             }
@@ -605,15 +605,15 @@ namespace KNmRdetaBD
         /// </summary>
         public void Dispose()
         {
-            if (com != null)
+            if (channel != null)
             {
-                if (((System.ServiceModel.IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
+                if (((System.ServiceModel.IClientChannel)channel).State == System.ServiceModel.CommunicationState.Faulted)
                 {
-                    ((System.ServiceModel.IClientChannel)com).Abort();
+                    ((System.ServiceModel.IClientChannel)channel).Abort();
                 }
                 else
                 {
-                    ((System.ServiceModel.IClientChannel)com).Close();
+                    ((System.ServiceModel.IClientChannel)channel).Close();
                 }
             }
         }

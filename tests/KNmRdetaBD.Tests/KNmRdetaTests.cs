@@ -216,7 +216,7 @@ namespace KNmRdetaBD.Tests
                 object output, owner = null, parameters = DBNull.Value;
                 string error;
                 int count;
-                IClientChannel dropped = (IClientChannel)typeof(KNmRdeta).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rdeta);
+                IClientChannel dropped = (IClientChannel)typeof(KNmRdeta).GetField("channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rdeta);
                 server.Restart();
                 Assert.Equal(0, rdeta.EjecutarSQL(new object[] { "SELECT 1" }, out output, out error));
                 Assert.Equal(CommunicationState.Closed, dropped.State);
